@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.PostProcessing;
-using static UnityEngine.GraphicsBuffer;
 
 /// <summary>
 /// Drives the boat from a base point moving along its starting forward axis, with a sine pitch and

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.PostProcessing;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 public class CameraSettings : MonoBehaviour

@@ -1,4 +1,3 @@
-using AK;
 using Cinemachine;
 using System.Collections;
 using UnityEngine;
