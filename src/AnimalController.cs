@@ -175,7 +175,7 @@ public class AnimalController : MonoBehaviour
                 if (_waypoints[_currentTargetIndex].destroyObject)
                     gameObject.SetActive(false);
 
-                if (_waypoints[_currentTargetIndex].BlockObject)
+                if (_waypoints[_currentTargetIndex].blockObject)
                     PlayAuto = false;
 
                 _isMoving = false;

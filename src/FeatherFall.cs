@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// Makes a cut piece fall like a sheet of paper: air holds up part of its weight and it sways
+/// from side to side on the way down. multiplier (the Cutable's flyForce) scales both.
+/// </summary>
+public class FeatherFall : MonoBehaviour
+{
+    public float multiplier = 1f;
+    /// <summary>Share of gravity the air holds up at multiplier 1; never more than 0.95.</summary>
+    public float lift = 0.7f;
+    /// <summary>Sideways acceleration at multiplier 1.</summary>
+    public float sway = 3f;
+    /// <summary>Sway cycles per second.</summary>
+    public float swayRate = 0.8f;
+
+    private Rigidbody body;
+    private float phase;
+
+    void Start()
+    {
+        body = GetComponent<Rigidbody>();
+        // Each piece starts its sway at a different point, so pieces do not move in step.
+        phase = Random.value * 2f * Mathf.PI;
+    }
+
+    void FixedUpdate()
+    {
+        if (!body || body.isKinematic)
+            return;
+        phase += 2f * Mathf.PI * swayRate * Time.fixedDeltaTime;
+
+        float hold = body.useGravity ? Mathf.Clamp(lift * multiplier, 0f, 0.95f) : 0f;
+        Vector3 side = transform.right;
+        side.y = 0f;
+        side = side.sqrMagnitude > 1e-4f ? side.normalized : Vector3.right;
+        // Swaying slows as the piece comes to rest, so a landed piece stays put.
+        float s = Mathf.Sin(phase) * sway * multiplier * Mathf.Clamp01(-body.velocity.y);
+        body.AddForce(-Physics.gravity * hold + side * s, ForceMode.Acceleration);
+        // A slight rocking turn goes with the sway.
+        body.AddTorque(new Vector3(0f, 0f, Mathf.Cos(phase) * 0.5f * multiplier), ForceMode.Acceleration);
+    }
+}
