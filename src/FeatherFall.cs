@@ -19,13 +19,14 @@ public class FeatherFall : MonoBehaviour
 
     void Start()
     {
-        body = GetComponent<Rigidbody>();
         // Each piece starts its sway at a different point, so pieces do not move in step.
         phase = Random.value * 2f * Mathf.PI;
     }
 
     void FixedUpdate()
     {
+        if (!body)
+            body = GetComponent<Rigidbody>();
         if (!body || body.isKinematic)
             return;
         phase += 2f * Mathf.PI * swayRate * Time.fixedDeltaTime;
@@ -34,10 +35,11 @@ public class FeatherFall : MonoBehaviour
         Vector3 side = transform.right;
         side.y = 0f;
         side = side.sqrMagnitude > 1e-4f ? side.normalized : Vector3.right;
-        // Swaying slows as the piece comes to rest, so a landed piece stays put.
-        float s = Mathf.Sin(phase) * sway * multiplier * Mathf.Clamp01(-body.velocity.y);
+        // Swaying dies out as the piece stops falling, so a landed piece stays put.
+        float falling = Mathf.Clamp01(-body.velocity.y);
+        float s = Mathf.Sin(phase) * sway * multiplier * falling;
         body.AddForce(-Physics.gravity * hold + side * s, ForceMode.Acceleration);
         // A slight rocking turn goes with the sway.
-        body.AddTorque(new Vector3(0f, 0f, Mathf.Cos(phase) * 0.5f * multiplier), ForceMode.Acceleration);
+        body.AddTorque(new Vector3(0f, 0f, Mathf.Cos(phase) * 0.5f * multiplier * falling), ForceMode.Acceleration);
     }
 }

@@ -71,7 +71,7 @@ namespace UnityEngine
         {
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (engine) return true;
-            return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+            return !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
         }
 
         static void CopyFields(object from, object to, Dictionary<object, object> map)
