@@ -119,7 +119,7 @@ public class ConditionalNPC : MonoBehaviour
     {
         bool soundPlayed = false;
 
-        Paper anim = _conditionalNPC.GetComponentInChildren<Paper>();
+        Paper anim = _conditionalNPC.GetComponentInChildren<Paper>(true);
         anim.SetAnimation("Falling");
         _conditionalNPC.GetComponent<NPC>().desactivate = true;
         _conditionalNPC.SetActive(true);

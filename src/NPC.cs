@@ -49,6 +49,8 @@ public class NPC : MonoBehaviour
         // The scene bubbles are kept as templates; fresh copies are spawned for each use, since
         // cutting consumes them.
         talking = Instantiate(saveTalking, saveTalking.transform.parent);
+        startDialog = new Cutable.EventCut(OnCutTalking);
+        talking.GetComponent<Cutable>().OnCut += startDialog;
         dialog.SetActive(false);
         saveDialog = dialog;
         dialog = null;
