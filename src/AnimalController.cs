@@ -57,6 +57,7 @@ public class AnimalController : MonoBehaviour
     {
         // The animal snaps onto the first waypoint and waits its delay before leaving.
         transform.position = _waypointsTrans[0].position;
+        target = _waypointsTrans[0];
         _idleTimer = _delays[0];
         behav = IdleBehavior;
     }

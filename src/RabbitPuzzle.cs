@@ -41,7 +41,7 @@ public class RabbitPuzzle : MonoBehaviour
         yield return new WaitForSeconds(_delay);
         _heartBubble.SetActive(true);
         Vector3 r = _heartBubble.transform.localRotation.eulerAngles;
-        // The bubble turns from -90 to 0 degrees in steps of 3, one step per frame: 30 frames.
+        // The bubble turns from -90 to 0 degrees in steps of 3, one step per frame: 31 frames.
         r.z = -90;
 
         do
@@ -49,6 +49,6 @@ public class RabbitPuzzle : MonoBehaviour
             _heartBubble.transform.localRotation = Quaternion.Euler(r);
             r.z += 3;
             yield return new WaitForEndOfFrame();
-        } while (r.z < 0);
+        } while (r.z <= 0);
     }
 }
