@@ -266,6 +266,7 @@ public class Boat : MonoBehaviour
         {
             float safeTimer = 5;
             refKeeper.doggo.maxSpeed = 5f;
+            refKeeper.DoggoGoto(_doggoBoatPos);
             while (!refKeeper.doggo.GotoReachead)
             {
                 safeTimer -= Time.deltaTime;
@@ -274,11 +275,11 @@ public class Boat : MonoBehaviour
                     refKeeper.DoggoGoto(_doggoBoatPos);
                     refKeeper.doggo.GetComponent<Rigidbody>().velocity = Vector3.zero;
                     refKeeper.doggo.transform.position = _doggoBoatPos.position;
-                    refKeeper.DoggoInBoat(true);
                     break;
                 }
                 yield return null;
             }
+            refKeeper.DoggoInBoat(true);
             refKeeper.doggo.blocked = true;
         }
         else
