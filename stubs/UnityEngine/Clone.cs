@@ -90,6 +90,10 @@ namespace UnityEngine
             {
                 case null: return null;
                 case string _: return value;
+                // An event's listener on a part of the copied hierarchy calls the copy's part, as a
+                // persistent call set in the editor does.
+                case Delegate call when call.Target is Object target && map.TryGetValue(target, out var mappedTarget):
+                    return Delegate.CreateDelegate(call.GetType(), mappedTarget, call.Method);
                 case Object o: return map.TryGetValue(o, out var mapped) ? mapped : o;
                 case Array array:
                     if (array.GetType().GetElementType().IsPrimitive) return array.Clone();

@@ -75,6 +75,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
+            builders.Clear();
             pending.Clear();
             loaded.Clear();
             activeScene = "";
