@@ -11,7 +11,7 @@ public class WritingLangSelector : MonoBehaviour
 
     private TextMesh _text;
 
-    private void Start()
+    private void Awake()
     {
         _text = GetComponent<TextMesh>();
 
