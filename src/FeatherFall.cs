@@ -7,7 +7,7 @@ using UnityEngine;
 public class FeatherFall : MonoBehaviour
 {
     public float multiplier = 1f;
-    /// <summary>Share of gravity the air holds up at multiplier 1; never more than 0.95.</summary>
+    /// <summary>Share of gravity the air holds up while falling, at multiplier 1; never more than 0.95.</summary>
     public float lift = 0.7f;
     /// <summary>Sideways acceleration at multiplier 1.</summary>
     public float sway = 3f;
@@ -31,12 +31,13 @@ public class FeatherFall : MonoBehaviour
             return;
         phase += 2f * Mathf.PI * swayRate * Time.fixedDeltaTime;
 
-        float hold = body.useGravity ? Mathf.Clamp(lift * multiplier, 0f, 0.95f) : 0f;
         Vector3 side = transform.right;
         side.y = 0f;
         side = side.sqrMagnitude > 1e-4f ? side.normalized : Vector3.right;
-        // Swaying dies out as the piece stops falling, so a landed piece stays put.
+        // Air holds the sheet up and sways it only while it falls: a kick still sends it up,
+        // and a landed piece stays put.
         float falling = Mathf.Clamp01(-body.velocity.y);
+        float hold = body.useGravity ? Mathf.Clamp(lift * multiplier, 0f, 0.95f) * falling : 0f;
         float s = Mathf.Sin(phase) * sway * multiplier * falling;
         body.AddForce(-Physics.gravity * hold + side * s, ForceMode.Acceleration);
         // A slight rocking turn goes with the sway.
