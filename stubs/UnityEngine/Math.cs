@@ -10,10 +10,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
-        public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 down => new Vector2(0f, -1f);
-        public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 right => new Vector2(1f, 0f);
 
         public float this[int i]
@@ -27,24 +23,10 @@ namespace UnityEngine
         public float magnitude => Mathf.Sqrt(sqrMagnitude);
         public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
         public void Normalize() => this = normalized;
-        public void Set(float nx, float ny) { x = nx; y = ny; }
 
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
-        public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-        public static float Angle(Vector2 a, Vector2 b)
-        {
-            float d = Mathf.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
-            return d < 1e-15f ? 0f : Mathf.Acos(Mathf.Clamp(Dot(a, b) / d, -1f, 1f)) * Mathf.Rad2Deg;
-        }
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta)
-        {
-            Vector2 d = target - current;
-            float m = d.magnitude;
-            return m <= maxDelta || m == 0f ? target : current + d / m * maxDelta;
-        }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -89,7 +71,6 @@ namespace UnityEngine
         public float magnitude => Mathf.Sqrt(sqrMagnitude);
         public Vector3 normalized => Normalize(this);
         public void Normalize() => this = Normalize(this);
-        public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
         public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 
         public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
@@ -102,12 +83,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
-        public static Vector3 Project(Vector3 v, Vector3 n)
-        {
-            float s = Dot(n, n);
-            return s < Mathf.Epsilon ? zero : n * (Dot(v, n) / s);
-        }
-        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) => v - Project(v, planeNormal);
         public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
         public static float Angle(Vector3 a, Vector3 b)
         {
@@ -228,7 +203,6 @@ namespace UnityEngine
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
         }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             a = a.normalized; b = b.normalized;
@@ -312,7 +286,6 @@ namespace UnityEngine
         public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
         public static Matrix4x4 zero => new Matrix4x4();
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         /// <summary>Element by column-major index (row + column * 4).</summary>
         public float this[int i]
@@ -377,10 +350,6 @@ namespace UnityEngine
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-            m00 * v.x + m01 * v.y + m02 * v.z,
-            m10 * v.x + m11 * v.y + m12 * v.z,
-            m20 * v.x + m21 * v.y + m22 * v.z);
 
         /// <summary>General inverse by Gauss-Jordan elimination; zero for a singular matrix.</summary>
         public Matrix4x4 inverse
@@ -440,25 +409,11 @@ namespace UnityEngine
         public static float Round(float f) => (float)System.Math.Round(f, System.MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
-        public static int RoundToInt(float f) => (int)System.Math.Round(f, System.MidpointRounding.ToEven);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-        public static float MoveTowards(float current, float target, float maxDelta) =>
-            Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-        public static bool Approximately(float a, float b) =>
-            Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
         public static float DeltaAngle(float current, float target)
         {
             float d = Repeat(target - current, 360f);
@@ -488,8 +443,6 @@ namespace UnityEngine
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color black => new Color(0f, 0f, 0f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
 
         public static Color Lerp(Color x, Color y, float t)
         {
@@ -522,7 +475,6 @@ namespace UnityEngine
         public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) => this = new Plane(inNormal, inPoint);
         public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
         public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
-        public Vector3 ClosestPointOnPlane(Vector3 p) => p - normal * GetDistanceToPoint(p);
         public bool Raycast(Ray ray, out float enter)
         {
             float vd = Vector3.Dot(ray.direction, normal);
