@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get => objName; set => objName = value; }
 
-        public int GetInstanceID() => id;
-
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -51,11 +49,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f)
         {
             if (obj) Host.ScheduleDestroy(obj, Time.time + t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj) obj.DestroyNow();
         }
 
         internal virtual void DestroyNow()
@@ -323,8 +316,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
-
         internal void SetEnabledRaw(bool value) => isEnabled = value;
     }
 
@@ -487,8 +478,6 @@ namespace UnityEngine
 
         public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
 
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -538,10 +527,6 @@ namespace UnityEngine
             return new Vector3(v.x / scale.x, v.y / scale.y, v.z / scale.z);
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
             => position += relativeTo == Space.Self ? rotation * translation : translation;
 
@@ -556,13 +541,11 @@ namespace UnityEngine
 
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
-        public void LookAt(Transform target) => rotation = Quaternion.LookRotation(target.position - position);
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = value; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -269,7 +269,7 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly bool[] mouse = new bool[3], mouseBefore = new bool[3];
+        static readonly bool[] mouse = new bool[3];
 
         public static Vector3 mousePosition { get; set; }
 
@@ -277,13 +277,9 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !before.Contains(key);
 
-        public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && before.Contains(key);
-
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
 
         public static bool GetMouseButton(int button) => mouse[button];
-
-        public static bool GetMouseButtonDown(int button) => mouse[button] && !mouseBefore[button];
 
         public static void SetKey(KeyCode key, bool isHeld)
         {
@@ -299,7 +295,6 @@ namespace UnityEngine
         {
             before.Clear();
             before.UnionWith(held);
-            Array.Copy(mouse, mouseBefore, mouse.Length);
         }
 
         internal static void Reset()
@@ -308,7 +303,6 @@ namespace UnityEngine
             before.Clear();
             axes.Clear();
             Array.Clear(mouse, 0, 3);
-            Array.Clear(mouseBefore, 0, 3);
             mousePosition = Vector3.zero;
         }
     }

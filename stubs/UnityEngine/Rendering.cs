@@ -17,7 +17,6 @@ namespace UnityEngine
         internal object owner;
 
         public Bounds bounds { get; set; }
-        public int vertexCount => _vertices.Length;
 
         /// <summary>Setting the vertices also recalculates the bounds.</summary>
         public Vector3[] vertices

@@ -67,7 +67,6 @@ namespace UnityEngine.Playables
         public static Playable Create(PlayableGraph graph, int inputCount = 0) => new Playable(new PlayableNode(graph, null, inputCount));
 
         public bool IsValid() => node != null;
-        public PlayableGraph GetGraph() => node.graph;
         public int GetInputCount() => node.inputs.Length;
         public Playable GetInput(int inputIndex) => node.inputs[inputIndex];
         public float GetInputWeight(int inputIndex) => node.weights[inputIndex];
