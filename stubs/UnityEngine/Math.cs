@@ -285,8 +285,6 @@ namespace UnityEngine
     {
         public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
-        public static Matrix4x4 zero => new Matrix4x4();
-
         /// <summary>Element by column-major index (row + column * 4).</summary>
         public float this[int i]
         {
@@ -331,53 +329,10 @@ namespace UnityEngine
             };
         }
 
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            for (int r = 0; r < 4; r++)
-                for (int c = 0; c < 4; c++)
-                    m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
-            return m;
-        }
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 v = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return w == 0f ? v : v / w;
-        }
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-        /// <summary>General inverse by Gauss-Jordan elimination; zero for a singular matrix.</summary>
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                double[,] a = new double[4, 8];
-                for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = this[r, c]; a[r, r + 4] = 1.0; }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++) if (System.Math.Abs(a[r, c]) > System.Math.Abs(a[p, c])) p = r;
-                    if (System.Math.Abs(a[p, c]) < 1e-12) return zero;
-                    for (int k = 0; k < 8; k++) (a[c, k], a[p, k]) = (a[p, k], a[c, k]);
-                    double d = a[c, c];
-                    for (int k = 0; k < 8; k++) a[c, k] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c || a[r, c] == 0.0) continue;
-                        double f = a[r, c];
-                        for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
-                    }
-                }
-                Matrix4x4 m = new Matrix4x4();
-                for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, c + 4];
-                return m;
-            }
-        }
     }
 
     public static class Mathf
@@ -405,7 +360,6 @@ namespace UnityEngine
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Floor(float f) => (float)System.Math.Floor(f);
-        public static float Ceil(float f) => (float)System.Math.Ceiling(f);
         public static float Round(float f) => (float)System.Math.Round(f, System.MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
