@@ -123,4 +123,31 @@ public class AnimalTests : EngineTest
         Assert.Same(gameplay, keeper.camGameplay);
         NoExceptions();
     }
+
+    [Fact]
+    public void HelpedFishJumpsAfterTheDelayAndBobsBack()
+    {
+        Transform fish = Make("Fish", Vector3.down).transform;
+        FishMiniGame mini = Make("Fish Mini Game").AddComponent<FishMiniGame>();
+        Set(mini, "_refKeeper", keeper);
+        Set(mini, "_fish", fish.gameObject.AddComponent<Fish>());
+        Set(mini, "_minDelay", 4f);
+        Set(mini, "_maxDelay", 4f);
+        Activate(fish.gameObject, mini.gameObject);
+        mini.FishSpawn(3f);
+        keeper.FishHelped = true;
+        mini.FishSpawn(1f);
+        mini.FishSpawn(0f);
+        Run(1.1f);
+        Assert.InRange(fish.localRotation.eulerAngles.z, 1f, 30f);
+        Run(2.8f);
+        Assert.Equal(-1f, fish.position.y);
+        Run(0.2f);
+        Assert.True(fish.position.y > -1f);
+        mini.FishSpawn(3f);
+        mini.StopFishSpawn();
+        Run(3.5f);
+        Assert.True(fish.position.y == -1f && fish.localRotation == Quaternion.identity);
+        NoExceptions();
+    }
 }

@@ -20,6 +20,7 @@ public abstract class SeaTest : EngineTest
     protected void MakeBoat()
     {
         boat = Add<Boat>("Boat", Vector3.one * 9);
+        boat.gameObject.AddComponent<MeshRenderer>();
         boat.smokePuff = Make("Smoke", default, boat.transform);
         Set(boat, "refKeeper", k);
         Set(boat, "_initPos", Make("Init").transform);
@@ -181,6 +182,42 @@ public class BoatTests : SeaTest
         GameObject piece = k.rightObject;
         Run(8);
         Assert.True(second == null && piece == null && boat.moveSpeed == 3);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TheBoatSailsFromRestPitchingBobbingAndSmokingUntilARockStopsAndDamagesIt()
+    {
+        MakeBoat();
+        Captain();
+        Rock rock = Add<Rock>("Rock", default);
+        rock.gameObject.AddComponent<Paper>();
+        Set(rock, "_refKeeper", k);
+        Activate(rock.gameObject);
+        Run(1);
+        Assert.True(boat.moveSpeed == 0 && boat.transform.position.z == 0);
+
+        boat.SetSpeed(3, 0);
+        float low = 0, high = 0, pitch = 0;
+        for (int i = 0; i < 300; i++, Host.Frame())
+        {
+            low = Mathf.Min(low, boat.transform.position.y);
+            high = Mathf.Max(high, boat.transform.position.y);
+            pitch = Mathf.Max(pitch, Quaternion.Angle(Quaternion.identity, boat.transform.rotation));
+        }
+        Assert.True(low < -0.49f && high > 0.49f && pitch > 9.9f && pitch <= 10.01f);
+        Vector3 end = boat.transform.position;
+        int puffs = Object.FindObjectsOfType<Transform>().Count(t => t.name == "Smoke(Clone)");
+        Assert.True(end.x == 0 && end.z > 14 && !boat.smokePuff.activeSelf);
+        Assert.InRange(puffs, (int)(end.z * 2) - 1, (int)(end.z * 2));
+
+        rock.RockHit();
+        rock.RockHit();
+        Run(1);
+        Assert.True(boat.moveSpeed == 0 && boat.GetComponent<MeshRenderer>().material.GetFloat("_NormalIntensity") == 1);
+        rock.EndRock();
+        Run(2.1f);
+        Assert.Equal(3f, boat.moveSpeed);
         NoExceptions();
     }
 }
