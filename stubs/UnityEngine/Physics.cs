@@ -198,7 +198,7 @@ namespace UnityEngine
                 }
                 Move(rb, colliders, step);
             }
-            Contacts();
+            Contacts(colliders);
         }
 
         private static void Move(Rigidbody rb, Collider[] colliders, float step)
@@ -254,11 +254,16 @@ namespace UnityEngine
 
         /// <summary>Enter / Stay / Exit for every pair of overlapping colliders where one has a body.
         /// Pairs whose collider is destroyed, disabled or inactive end without an Exit.</summary>
-        private static void Contacts()
+        private static void Contacts(Collider[] colliders)
         {
             var live = new List<Collider>();
-            foreach (Collider c in Object.FindObjectsOfType<Collider>())
-                if (c.enabled) live.Add(c);
+            var bounds = new List<Bounds>();
+            foreach (Collider c in colliders)
+                if (c && c.enabled)
+                {
+                    live.Add(c);
+                    bounds.Add(c.bounds);
+                }
             var now = new Dictionary<Pair, bool>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
@@ -269,7 +274,7 @@ namespace UnityEngine
                     bool trigger = a.isTrigger || b.isTrigger;
                     // Two solid colliders touch only when one of them moves by physics.
                     if (!trigger && !((ra && !ra.isKinematic) || (rbb && !rbb.isKinematic))) continue;
-                    if (a.bounds.Intersects(b.bounds)) now[new Pair(a, b)] = trigger;
+                    if (bounds[i].Intersects(bounds[j])) now[new Pair(a, b)] = trigger;
                 }
 
             var events = new List<(Pair pair, bool trigger, string phase)>();
