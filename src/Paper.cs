@@ -177,7 +177,7 @@ public class Paper : MonoBehaviour
         return nextState >= 0;
     }
 
-    /// <summary>Plays name from its first frame, unless it is already playing; drops any queued state.</summary>
+    /// <summary>Plays name from its first frame, dropping any queued state, unless it is already playing.</summary>
     public void SetAnimation(string name)
     {
         int id = Find(name);
@@ -229,9 +229,7 @@ public class Paper : MonoBehaviour
     /// <summary>Back to the first frame of the current state.</summary>
     public void ResetAnimation()
     {
-        frame = 0;
-        timer = 0f;
-        Show();
+        Play(state);
     }
 
     private void Play(int id)

@@ -152,9 +152,7 @@ namespace UnityEngine
                 if (b.started && Messages.Find(b.GetType(), message) != null) Messages.Call(b, message);
         }
 
-        static void ScheduleInvoke(MonoBehaviour owner, string method, float at) => invokes.Add((owner, method, at));
-
-        internal static void Invoke(MonoBehaviour owner, string method, float time) => ScheduleInvoke(owner, method, Time.time + time);
+        internal static void Invoke(MonoBehaviour owner, string method, float time) => invokes.Add((owner, method, Time.time + time));
 
         static void RunInvokes()
         {
