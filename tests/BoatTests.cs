@@ -64,6 +64,7 @@ public class BoatTests : SeaTest
     {
         MakeBoat();
         boat.amplitude = boat.floatingAmplitude = 0;
+        Make("Deck", Vector3.down * 0.5f, boat.transform).AddComponent<BoxCollider>().size = new Vector3(6, 1, 12);
         var door = Add<Rigidbody>("Door", Vector3.up * 5, boat.transform);
         door.isKinematic = true;
         Set(boat, "_hingeDoor", door);
@@ -105,6 +106,7 @@ public class BoatTests : SeaTest
     public void TheBoatLeavesWithHeroDogAndCaptainSailsAndLandsThem()
     {
         Character hero = Harbour(-8);
+        boat.floatingAmplitude = 0.5f;
         Assert.True(k.inCutscene && AkSoundEngine.States["Village_Music"] == "End");
         Run(2.5f);
         Assert.True(hero.GotoReached && dog.GotoReachead && dog.blocked && dog.transform.parent == boat.transform);
@@ -116,6 +118,7 @@ public class BoatTests : SeaTest
         Assert.True(dog.maxSpeed == 6 && boat.moveSpeed == 3);
         float z = boat.transform.position.z;
         Assert.True(z > 3 && Mathf.Abs(hero.transform.position.z - z) < 0.3f && Mathf.Abs(dog.transform.position.z - z) < 0.1f);
+        Assert.True(Mathf.Min(hero.transform.position.y, dog.transform.position.y) > boat.transform.position.y);
 
         boat.Disembark();
         Run(1.1f);

@@ -16,6 +16,8 @@ namespace UnityEngine
 
         // Accumulated until the next step: acceleration (per second) and instant velocity changes.
         internal Vector3 accel, deltaV, angAccel, deltaW;
+        // The bottom of its solid colliders after its last step down; NaN after any other step.
+        internal float bottom = float.NaN;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -65,6 +67,8 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
+        // The top of its world bounds at the end of the last physics step.
+        internal float top = float.NaN;
 
         /// <summary>The Rigidbody on this object or the nearest parent.</summary>
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
@@ -214,9 +218,15 @@ namespace UnityEngine
             Transform t = rb.transform;
             Vector3 delta = rb.velocity * step;
             // The only collision response: a body moving down stops on top of a solid collider under it.
+            // One that was on or above the collider after the last step and has now sunk into it by up to
+            // a quarter of its height (a deck rising under it, or its parent carrying it in) is put back
+            // on top of it.
+            float bottom = rb.bottom;
+            rb.bottom = float.NaN;
             if (delta.y < 0f && SolidBounds(rb, colliders, out Bounds before))
             {
                 Vector3 lo = before.min + delta, hi = before.max + delta;
+                float sunk = before.size.y * 0.25f;
                 float top = float.NegativeInfinity;
                 foreach (Collider c in colliders)
                 {
@@ -224,7 +234,8 @@ namespace UnityEngine
                     Bounds o = c.bounds;
                     Vector3 omin = o.min, omax = o.max;
                     if (lo.x < omax.x && hi.x > omin.x && lo.z < omax.z && hi.z > omin.z
-                        && before.min.y >= omax.y - 1e-3f && lo.y < omax.y && omax.y > top)
+                        && (before.min.y >= omax.y - 1e-3f || (bottom >= c.top - 1e-3f && before.min.y >= omax.y - sunk))
+                        && lo.y < omax.y && omax.y > top)
                         top = omax.y;
                 }
                 if (top > float.NegativeInfinity)
@@ -232,6 +243,7 @@ namespace UnityEngine
                     delta.y = top - before.min.y;
                     rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
                 }
+                rb.bottom = before.min.y + delta.y;
             }
             t.position += delta;
             float w = rb.angularVelocity.magnitude;
@@ -263,6 +275,7 @@ namespace UnityEngine
                 {
                     live.Add(c);
                     bounds.Add(c.bounds);
+                    c.top = bounds[^1].max.y;
                 }
             var now = new Dictionary<Pair, bool>();
             for (int i = 0; i < live.Count; i++)
