@@ -289,7 +289,8 @@ public class CameraCut : MonoBehaviour
                             eventC.HandleEvent();
                         }
 
-                        // EndEvent removes the component, so these events never fire again.
+                        // EndEvent removes the component (a delayed one once it has fired), so these
+                        // events never fire again.
                         foreach (CutEventOneShot eventC in eventCut2)
                         {
                             eventC.EndEvent();

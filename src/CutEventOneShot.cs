@@ -12,7 +12,7 @@ public class CutEventOneShot : MonoBehaviour
 
     public void HandleEvent()
     {
-        // Blocks repeats within one cut; EndEvent then removes the component entirely.
+        // Blocks repeats; EndEvent, or CutTimer after a delay, then removes the component entirely.
         if (desactivate) { return; }
 
         // A negative delay never fires.
@@ -31,6 +31,8 @@ public class CutEventOneShot : MonoBehaviour
     public void EndEvent()
     {
         // Only this component is removed; the object and its collider stay.
+        // Removing it would stop a delayed event's timer, so CutTimer removes it once it has fired.
+        if (OnCut != null && timeBeforeEvent > 0f) { return; }
         Destroy(this);
     }
 
@@ -38,5 +40,6 @@ public class CutEventOneShot : MonoBehaviour
     {
         yield return new WaitForSeconds(timeBeforeEvent);
         OnCut.Invoke();
+        Destroy(this);
     }
 }

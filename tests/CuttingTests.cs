@@ -51,6 +51,9 @@ public class CuttingTests : EngineTest
         a.GetComponent<Cutable>().OnCut += () => handled++;
         Counting(a, () => fired++).oneShot = false;
         (a.AddComponent<CutEventOneShot>().OnCut = new UnityEvent()).AddListener(() => once++);
+        var late = b.AddComponent<CutEventOneShot>();
+        (late.OnCut = new UnityEvent()).AddListener(() => once += 10);
+        late.timeBeforeEvent = 0.3f;
         Activate(a, b);
 
         float[] steps = { 0f, 320f, 320f, 100f, 420f };
@@ -67,14 +70,14 @@ public class CuttingTests : EngineTest
         Host.Frame();
 
         Assert.Equal((true, 2, 2, 1, 1, 1), (Posted("Play_End_Cut"), Count("A"), Count("B"), handled, fired, once));
-        Assert.True(!a.GetComponent<CutEventOneShot>() && keeper.cutObject == a);
+        Assert.True(!a.GetComponent<CutEventOneShot>() && keeper.cutObject == b);
         Transform loose = Loose("A");
         float y = loose.position.y;
         Run(0.3f);
         Assert.True(loose.position.y > y);
         Run(2f);
         Cut(-0.2f);
-        Assert.Equal((2, 2, 1), (handled, fired, once));
+        Assert.Equal((2, 2, 11, false), (handled, fired, once, late));
         NoExceptions();
     }
 
