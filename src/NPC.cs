@@ -148,6 +148,17 @@ public class NPC : MonoBehaviour
         dialog.SetActive(true);
         StartCoroutine(dialogCoroutine);
 
+        // The bubble shows this NPC's line, else the default one, in the chosen language; the
+        // bubble's own sheet is stopped so that its frames do not cover it.
+        DialogTranslate line = FindDialog(npcID) ?? FindDialog(defaultID);
+        if (line != null)
+        {
+            dialog.GetComponent<MeshRenderer>().material.mainTexture = (refKeeper.lang == Language.FR ? line.FR : line.EN).texture;
+            Paper sheet = dialog.GetComponent<Paper>();
+            if (sheet)
+                sheet.enabled = false;
+        }
+
         paper.SetAnimation("Talk");
 
         // The voice starts only when the NPC is not already talking.
@@ -204,6 +215,11 @@ public class NPC : MonoBehaviour
         {
             paper.SetAnimation("Idle");
         }
+    }
+
+    private DialogTranslate FindDialog(string id)
+    {
+        return dialogs == null ? null : System.Array.Find(dialogs, d => d.id == id);
     }
 
     public void SetDialogBubble(GameObject newBubble)

@@ -41,6 +41,8 @@ public class NPCTests : EngineTest
         return npc;
     }
 
+    static Texture Shows(GameObject sheet) => sheet.GetComponent<MeshRenderer>().material.mainTexture;
+
     static GameObject Box()
     {
         GameObject go = Make("Trigger", new Vector3(3f, 0f, 0f));
@@ -54,6 +56,8 @@ public class NPCTests : EngineTest
     public void TheHeroTalksToAnNPCByCuttingItsHintThenItsBubble()
     {
         NPC npc = Npc("Baker");
+        Sprite en = Demo.Blank("EN", 1).frames[0], fr = Demo.Blank("FR", 1).frames[0];
+        npc.dialogs = new[] { new DialogTranslate { id = "Baker", EN = en, FR = fr } };
         Activate(npc.gameObject);
         Paper paper = npc.GetComponent<Paper>();
         Walk(20f);
@@ -68,15 +72,16 @@ public class NPCTests : EngineTest
         Assert.True(npc.cam.Priority == 100 && paper.GetStateId() == 1);
         Assert.Equal(1, PostedCount("Play_Baker"));
         Host.Frame();
-        Assert.Equal(0, paper.GetStateId());
+        Assert.True(paper.GetStateId() == 0 && Shows(bubble) == en.texture);
 
         CutAt(3f);
         Assert.True(npc.cam.Priority == 0 && Posted("Stop_PNJ"));
         GameObject fresh = npc.talking;
         Run(2f);
         Assert.True(fresh != hint && fresh.activeSelf);
+        keeper.ToFrench();
         CutAt(1.9f);
-        Assert.NotEqual(bubble, npc.dialog);
+        Assert.True(npc.dialog != bubble && Shows(npc.dialog) == fr.texture);
         Assert.Equal(2, PostedCount("Play_Baker"));
         NoExceptions();
     }
@@ -96,6 +101,7 @@ public class NPCTests : EngineTest
         Walk(3f);
         GameObject bubble = npc.dialog;
         Assert.True(bubble.activeSelf && !npc.talking.activeSelf && npc.cam.Priority == 100);
+        Assert.Equal(bubble.GetComponent<Paper>().states[0].frames[0].texture, Shows(bubble));
         Assert.False(Posted("Play_No"));
         Walk(10f);
         Assert.True(bubble == null && npc.isOptionnal && npc.cam.Priority == 0);
