@@ -17,13 +17,12 @@ public class Rock : MonoBehaviour
     public void RockHit()
     {
         _refKeeper.boat.RockShock();
-        // The later lines use captain without this check and fail if none is set.
         if (_refKeeper.captain) 
         {
             _refKeeper.captain.TalkAnim(0.5f);
+            _ = _refKeeper.PostEvent("Play_AngryBoat", _refKeeper.captain.gameObject);
+            _refKeeper.captain.GetComponentInChildren<Paper>().SetAnimationOneShot("Cut");
         }
-        _ = _refKeeper.PostEvent("Play_AngryBoat", _refKeeper.captain.gameObject);
-        _refKeeper.captain.GetComponentInChildren<Paper>().SetAnimationOneShot("Cut");
         _ = _refKeeper.PostEvent("Play_Rock_Impact", gameObject);
     }
 

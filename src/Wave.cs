@@ -39,8 +39,8 @@ public class Wave : MonoBehaviour
         if (_refKeeper.captain)
         {
             _refKeeper.captain.TalkAnim(0.5f);
+            _ = _refKeeper.PostEvent("Play_AngryBoat", _refKeeper.captain.gameObject);
         }
-        _ = _refKeeper.PostEvent("Play_AngryBoat", _refKeeper.captain.gameObject);
         // Sets negative speed, so the boat is pushed back over 1 second.
         _refKeeper.boat.SetSpeed(-Speed, 1);
     }

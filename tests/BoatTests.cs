@@ -143,7 +143,6 @@ public class BoatTests : SeaTest
     public void HazardWavesPushTheBoatBackUntilTheStormLimitOrASlashCutsThem()
     {
         MakeBoat();
-        Captain();
         GameObject wave = Demo.Sheet("Wave", default, 2f, Make("Prefabs").transform);
         Wave w = wave.AddComponent<Wave>();
         Set(w, "_refKeeper", k);
@@ -215,6 +214,7 @@ public class BoatTests : SeaTest
         Assert.InRange(puffs, (int)(end.z * 2) - 1, (int)(end.z * 2));
 
         rock.RockHit();
+        k.captain = null;
         rock.RockHit();
         Run(1);
         Assert.True(boat.moveSpeed == 0 && boat.GetComponent<MeshRenderer>().material.GetFloat("_NormalIntensity") == 1);
