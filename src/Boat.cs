@@ -51,6 +51,7 @@ public class Boat : MonoBehaviour
     private float t;
     private Vector3 basePos;
     private Vector3 baseForward;
+    private Quaternion baseRotation;
 
     private float distance;
     public float distanceBetweenSmoke = .5f;
@@ -87,6 +88,7 @@ public class Boat : MonoBehaviour
         // real start point.
         basePos = transform.position;
         baseForward = transform.forward;
+        baseRotation = transform.rotation;
         renderers = GetComponentsInChildren<MeshRenderer>();
     }
 
@@ -117,7 +119,8 @@ public class Boat : MonoBehaviour
         // tilt.
         position.y -= Mathf.Cos(t) * floatingAmplitude;
         transform.position = position;
-        transform.rotation = rotation;
+        // The pitch is layered on the starting rotation, so the boat keeps its heading.
+        transform.rotation = rotation * baseRotation;
         t += Time.fixedDeltaTime * timeSpeed;
     }
 

@@ -17,9 +17,10 @@ public abstract class SeaTest : EngineTest
         Demo.BuildGlobal(k);
     }
 
-    protected void MakeBoat()
+    protected void MakeBoat(float yaw = 0)
     {
         boat = Add<Boat>("Boat", Vector3.one * 9);
+        boat.transform.rotation = Quaternion.Euler(0, yaw, 0);
         boat.gameObject.AddComponent<MeshRenderer>();
         boat.smokePuff = Make("Smoke", default, boat.transform);
         Set(boat, "refKeeper", k);
@@ -221,6 +222,10 @@ public class BoatTests : SeaTest
         rock.EndRock();
         Run(2.1f);
         Assert.Equal(3f, boat.moveSpeed);
+        MakeBoat(90);
+        boat.SetSpeed(3, 0);
+        Run(1);
+        Assert.True(boat.transform.position.x > 2);
         NoExceptions();
     }
 }
