@@ -24,8 +24,8 @@ public class Soutenance : MonoBehaviour
 
     private int index = 0;
     /// <summary>
-    /// Set false after each move and back to true only once left and right are both released, so a
-    /// held Wiimote button moves just one step.
+    /// Set false after each move or cursor toggle and back to true only once left, right and up are
+    /// all released, so a held Wiimote button acts just once.
     /// </summary>
     private bool upButWiimote = true;
     private bool cursor = true;
@@ -55,12 +55,11 @@ public class Soutenance : MonoBehaviour
         {
             cursor = !cursor;
             _refKeeper.ShowCursor(cursor);
+            upButWiimote = false;
         }
 
-        // Up is not checked here, so after a cursor toggle the flag stays as it was until left and
-        // right are both released.
         if (_refKeeper.cut.wiimoteControl && 
-            (!_refKeeper.cut.wiimote.Button.d_left && !_refKeeper.cut.wiimote.Button.d_right))
+            (!_refKeeper.cut.wiimote.Button.d_left && !_refKeeper.cut.wiimote.Button.d_right && !_refKeeper.cut.wiimote.Button.d_up))
         {
             upButWiimote = true;
         }

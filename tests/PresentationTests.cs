@@ -112,6 +112,9 @@ public class PresentationTests : EngineTest
         Goes(2f);
         Press(KeyCode.P);
         Assert.False(keeper.cut.canCut);
+        remote.Button.d_up = true;
+        Run(0.1f);
+        Assert.True(keeper.cut.canCut);
         NoExceptions();
     }
 
