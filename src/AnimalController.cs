@@ -125,6 +125,10 @@ public class AnimalController : MonoBehaviour
     /// </summary>
     private void GotoNextWaypoint()
     {
+        // A route of one waypoint has nowhere to go, so the animal stays at its only stop.
+        if (_waypointsTrans.Length < 2)
+            return;
+
         if (_next)
         {
             _currentTargetIndex++;

@@ -32,6 +32,7 @@ public class AnimalTests : EngineTest
     public void AnimalWalksItsRouteBackAndForth()
     {
         AnimalController rabbit = Animal(true, true, 1f, 0.5f, 0.5f);
+        Animal(true, true, 0f);
         Run(0.9f);
         Assert.True(rabbit.transform.position == new Vector3(10f, 0f, 0f));
         Run(0.6f);
