@@ -16,11 +16,20 @@ public class ConditionalNPC : MonoBehaviour
     public bool DogSignCut { get; set; }
 
     private int barberHelpCuts;
+    private (bool, bool, bool)? _checkedState;
 
+    /// <summary>
+    /// Checks again only when the story state changes, so the voice stop, the swap and the fall run
+    /// once per change rather than every frame.
+    /// </summary>
     private void Update()
     {
-        if(_autoCheck)
+        (bool, bool, bool) state = (_refKeeper.DogFollowing, _refKeeper.GuyHasRing, DogSignCut);
+        if(_autoCheck && _checkedState != state)
+        {
+            _checkedState = state;
             UpdateCondition((int)_watchedNPC);
+        }
     }
 
     /// <summary>

@@ -144,6 +144,7 @@ public class NPCTests : EngineTest
         keeper.doggo.IsFollowing = true;
         Run(0.1f);
         Assert.True(Shows(garcia, true) && Shows(jeanne, false));
+        Assert.Equal(2, PostedCount("Stop_PNJ"));
 
         ConditionalNPC c = Cond(ConditionalNPCs.Barber);
         GameObject child = Get<GameObject>(c, "_initialNPC").transform.GetChild(0).gameObject;
