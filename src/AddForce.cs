@@ -17,6 +17,11 @@ public class AddForce : MonoBehaviour
         GetComponent<Cutable>().OnCut += DownFunc;
     }
 
+    private void OnDisable()
+    {
+        GetComponent<Cutable>().OnCut -= DownFunc;
+    }
+
     private void OnCut()
     {
         // Unsubscribes first so a second cut does not run this again.

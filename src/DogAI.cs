@@ -79,7 +79,10 @@ public class DogAI : MonoBehaviour
         blocked = true;
         muted = true;
         if(pantingPlaying)
+        {
             refKeeper.PostEvent("Stop_Dog_Panting", gameObject);
+            pantingPlaying = false;
+        }
         // A 60 s standing timer keeps the dog in the standing idle pose far longer once hidden;
         // Activate restores the configured value.
         _timerStanding = 60f;

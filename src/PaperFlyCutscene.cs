@@ -38,15 +38,15 @@ public class PaperFlyCutscene : MonoBehaviour
         Rigidbody rigid = refKeeper.fallenMenu.GetComponent<Rigidbody>();
         rigid.isKinematic = false;
 
-        // Force and torque are added every frame for 2 s, so their total depends on the frame
-        // rate.
+        // Force and torque are added every physics step for 2 s, so their total does not depend on
+        // the frame rate.
         while (delay > 0)
         {
             rigid.AddForce(_windForce * 10f);
             rigid.AddTorque(_windTorque * 10f);
             delay -= Time.deltaTime;
 
-            yield return null;
+            yield return new WaitForFixedUpdate();
         }
 
         refKeeper.fallenMenu.SetActive(false);

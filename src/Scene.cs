@@ -99,7 +99,7 @@ public class Scene : MonoBehaviour
     private void Update()
     {
         //Switch scene experimental
-        if (Input.GetKey(KeyCode.R))
+        if (Input.GetKeyDown(KeyCode.R))
         {
             refKeeper.PostEvent("Stop_All");
             // A single, non-additive load replaces every open scene, this one included, so Awake
