@@ -12,7 +12,6 @@ public class AddForce : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        Vector3 objSize = gameObject.GetComponent<MeshRenderer>().bounds.size;
         DownFunc = new Cutable.EventCut(OnCut);
         GetComponent<Cutable>().OnCut += DownFunc;
     }

@@ -124,7 +124,7 @@ public class CameraCut : MonoBehaviour
             // −1 means the IR pointer was lost; the last cursor position is kept.
             if (pointer[0] != -1 && pointer[1] != -1)
             {
-                mousePosition = new Vector2(pointer[0] * (float)Screen.width, (float)Screen.height * pointer[1]);
+                mousePosition = new Vector2(pointer[0] * Screen.width, Screen.height * pointer[1]);
             }
         }
         else
@@ -142,7 +142,7 @@ public class CameraCut : MonoBehaviour
 
                 cutImg.rectTransform.position = pos;
                 // Length is scaled to a 1080-high reference, matching a canvas scaled that way.
-                cutImg.rectTransform.sizeDelta = new Vector3(5, offset.magnitude * (1080f / (float)Screen.height));
+                cutImg.rectTransform.sizeDelta = new Vector3(5, offset.magnitude * (1080f / Screen.height));
                 cutImg.rectTransform.eulerAngles = new Vector3(0, 0, Mathf.Atan2(offset.y, offset.x) * Mathf.Rad2Deg - 90);
 
                 // palier counts 150-pixel steps; for example, 320 px past the start is step 3,

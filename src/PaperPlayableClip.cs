@@ -19,7 +19,6 @@ public class PaperPlayableClip : PlayableAsset, ITimelineClipAsset
 
     public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
     {
-        var playable = ScriptPlayable<PaperPlayableBehaviour>.Create(graph, template);
-        return playable;
+        return ScriptPlayable<PaperPlayableBehaviour>.Create(graph, template);
     }
 }
