@@ -188,7 +188,7 @@ public class CameraCut : MonoBehaviour
                     Ray r = GetComponent<Camera>().ViewportPointToRay(new Vector3(pos.x / Screen.width, pos.y / Screen.height, 0f));
                     Ray l = GetComponent<Camera>().ViewportPointToRay(new Vector3(mousePosition.x / Screen.width, mousePosition.y / Screen.height, 0f));
 
-                    // Rays start nearnearDistance ahead so geometry right in front of the camera
+                    // Rays start nearDistance ahead so geometry right in front of the camera
                     // is skipped.
                     r.origin += r.direction * nearDistance;
                     l.origin += l.direction * nearDistance;
@@ -199,7 +199,7 @@ public class CameraCut : MonoBehaviour
 
                     List<Cutable> objectCut = new List<Cutable>();
                     List<CutEvent> eventCut = new List<CutEvent>();
-                    List<CutEventOneShot> eventCut2 = new List<CutEventOneShot>();
+                    List<CutEventOneShot> eventCutOneShot = new List<CutEventOneShot>();
                     Cutable titleMenu = null;
 
                     for (float i = 0; i < 1; i += raySeparation)
@@ -233,15 +233,15 @@ public class CameraCut : MonoBehaviour
                                 }
                                 else if (cut && !cut.canBeCut) { continue; }
                                 CutEvent eCut = hit.collider.GetComponent<CutEvent>();
-                                CutEventOneShot eCut2 = hit.collider.GetComponent<CutEventOneShot>();
+                                CutEventOneShot eCutOneShot = hit.collider.GetComponent<CutEventOneShot>();
                                 if (eCut)
                                 {
                                     eventCut.Add(eCut);
                                 }
 
-                                if (eCut2)
+                                if (eCutOneShot)
                                 {
-                                    eventCut2.Add(eCut2);
+                                    eventCutOneShot.Add(eCutOneShot);
                                 }
                             }
                         }
@@ -283,7 +283,7 @@ public class CameraCut : MonoBehaviour
                             eventC.EndEvent();
                         }
 
-                        foreach (CutEventOneShot eventC in eventCut2)
+                        foreach (CutEventOneShot eventC in eventCutOneShot)
                         {
                             refKeeper.cutObject = eventC.gameObject;
                             eventC.HandleEvent();
@@ -291,7 +291,7 @@ public class CameraCut : MonoBehaviour
 
                         // EndEvent removes the component (a delayed one once it has fired), so these
                         // events never fire again.
-                        foreach (CutEventOneShot eventC in eventCut2)
+                        foreach (CutEventOneShot eventC in eventCutOneShot)
                         {
                             eventC.EndEvent();
                         }

@@ -86,8 +86,8 @@ public class Character : MonoBehaviour
         timerBehavior -= Time.deltaTime;
         if (!refKeeper.dollyCam) { return; }
         // Vertical velocity is kept aside so gravity survives the behaviours overwriting velocity.
-        float tmp = rb.velocity.y;
-        rb.velocity = new Vector3(0f, tmp, 0f);
+        float verticalVelocity = rb.velocity.y;
+        rb.velocity = new Vector3(0f, verticalVelocity, 0f);
         // Movement axes follow the camera path tangent, flattened so walking stays horizontal.
         Vector3 direction = refKeeper.dollyCam.m_Path.EvaluateTangent(refKeeper.dollyCam.m_PathPosition);
         direction.y = 0;
@@ -115,7 +115,7 @@ public class Character : MonoBehaviour
             behav(Vector2.zero, direction);
         }
 
-        rb.velocity = new Vector3(rb.velocity.x, tmp, rb.velocity.z);
+        rb.velocity = new Vector3(rb.velocity.x, verticalVelocity, rb.velocity.z);
         // Faces perpendicular to the path, flipped by lookForward, so the paper sheet shows to the
         // camera.
         transform.rotation = Quaternion.LookRotation(Vector3.Cross(direction, Vector3.up) * (lookForward ? -1 : 1));
